@@ -66,6 +66,7 @@ public class gameManager : MonoBehaviour
         else
         {
             maxLevel = 1;
+            data = new GameData();
             Save();
         }
         
@@ -207,7 +208,7 @@ public class gameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes under the blue flag store 'g' and show child 2, and the green flag stores 'b' and
+    /// Writes under the green flag store 'g' and show child 2, and the blue flag stores 'b' and
     /// shows child 3, matching how SetModelColor draws those letters.
     /// </summary>
     void SetItem(int a, int b)
@@ -228,7 +229,7 @@ public class gameManager : MonoBehaviour
             cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
             check[a * max + b] = 'y';
         }
-        if (isblue)
+        if (isgreen)
         {
             cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
             cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
@@ -236,7 +237,7 @@ public class gameManager : MonoBehaviour
             cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
             check[a * max + b] = 'g';
         }
-        if (isgreen)
+        if (isblue)
         {
             cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
             cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
