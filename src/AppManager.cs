@@ -88,13 +88,13 @@ public class AppManager : MonoBehaviour
         {
             endpath = "file:///" + Application.streamingAssetsPath + "/" + path;
         }
-        WWW www = new WWW(endpath);
+        using WWW www = new WWW(endpath);
+        while (!www.isDone) ;
         if (www.error != null)
         {
             Debug.LogError("error : " + endpath);
             return "";
         }
-        while (!www.isDone) ;
         return www.text;
     }
 

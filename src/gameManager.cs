@@ -33,7 +33,7 @@ public class gameManager : MonoBehaviour
     private int max = 5;
     private int currentLevel;
     /// <summary>
-    /// Sized 30 although only the first 25 cells are used; ArrToStr copies all 30.
+    /// One char per cell, 25 cells.
     /// </summary>
     private char[] check;
     public List<InputDataEntry> idel;
@@ -76,7 +76,7 @@ public class gameManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        check = new char[30];
+        check = new char[25];
         for (int i = 0; i < 5; i++)
         {
             for (int j = 0; j < 5; j++)
@@ -102,7 +102,7 @@ public class gameManager : MonoBehaviour
     //初始化关卡的模型
     public void InitModel(int level)
     {
-        check = new char[30];
+        check = new char[25];
         for (int i = 0; i < 5; i++)
         {
             for (int j = 0; j < 5; j++)

@@ -164,7 +164,7 @@ namespace UnityEngine
     /// <summary>
     /// Reads a local file at once; a file:/// url is read from the path behind the scheme.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         public string text;
         public string error;
@@ -180,6 +180,10 @@ namespace UnityEngine
             {
                 error = e.Message;
             }
+        }
+
+        public void Dispose()
+        {
         }
     }
 
