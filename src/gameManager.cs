@@ -444,10 +444,14 @@ public class gameManager : MonoBehaviour
 
     /// <summary>
     /// Unlocks one more level only when the finished level is the highest unlocked, so replaying
-    /// earlier levels never raises the save.
+    /// earlier levels never raises the save. After the last level in the table nothing changes.
     /// </summary>
     public void NextLevel()
     {
+        if (AppManager.Instance.GetLevelBegin(currentLevel + 1) == null)
+        {
+            return;
+        }
         winPanel.SetActive(false);
         ResetModel();
         if (maxLevel == currentLevel)
@@ -460,10 +464,14 @@ public class gameManager : MonoBehaviour
         Reset();
     }
     /// <summary>
-    /// At level 1 this asks for level 0, which has no entry.
+    /// Does nothing at level 1, which has no level before it.
     /// </summary>
     public void PreviousLevel()
     {
+        if (AppManager.Instance.GetLevelBegin(currentLevel - 1) == null)
+        {
+            return;
+        }
         winPanel.SetActive(false);
         ResetModel();
         InitModel(currentLevel - 1);

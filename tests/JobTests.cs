@@ -112,6 +112,15 @@ public class JobTests
         Assert.Equal(Level2, Letters(host.game.modelManager));
         Assert.Equal(Empty, Letters(host.game.cubeManager));
         Assert.Equal(BitConverter.GetBytes(2), File.ReadAllBytes(SaveFile));
+
+        // Winning the last level in the table unlocks nothing past it.
+        host = Started(3);
+        host.game.SetGreen();
+        host.game.ChangeColor(6);
+        host.game.SetRed();
+        host.game.ChangeColor(18);
+        host.Run(2);
+        Assert.Equal(BitConverter.GetBytes(3), File.ReadAllBytes(SaveFile));
     }
 
     [Fact]
@@ -134,6 +143,8 @@ public class JobTests
         host.game.PreviousLevel();
         Assert.Equal(Level1, Letters(host.game.modelManager));
         Assert.Equal(Empty, Letters(host.game.cubeManager));
+        host.game.PreviousLevel();
+        Assert.Equal(Level1, Letters(host.game.modelManager));
     }
 
     [Fact]
