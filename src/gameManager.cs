@@ -194,14 +194,14 @@ public class gameManager : MonoBehaviour
     public void ChangeColor(int num)
     {
         int row = num / max;
-        int line = num % max;
+        int column = num % max;
         for (int i = 0; i < max; i++)
         {
             SetItem(row, i);
         }
         for (int i = 0; i < max; i++)
         {
-            SetItem(i, line);
+            SetItem(i, column);
         }
         CheckWin();
         audiocontroller.Instance.Playmusic(button);
@@ -211,47 +211,47 @@ public class gameManager : MonoBehaviour
     /// Writes under the green flag store 'g' and show child 2, and the blue flag stores 'b' and
     /// shows child 3, matching how SetModelColor draws those letters.
     /// </summary>
-    void SetItem(int a, int b)
+    void SetItem(int row, int column)
     {
         if (isred)
         {
-            cube[a, b].transform.GetChild(0).gameObject.SetActive(true);
-            cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(2).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
-            check[a * max + b] = 'r';
+            cube[row, column].transform.GetChild(0).gameObject.SetActive(true);
+            cube[row, column].transform.GetChild(1).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(2).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(3).gameObject.SetActive(false);
+            check[row * max + column] = 'r';
         }
         if (isyellow)
         {
-            cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(1).gameObject.SetActive(true);
-            cube[a, b].transform.GetChild(2).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
-            check[a * max + b] = 'y';
+            cube[row, column].transform.GetChild(0).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(1).gameObject.SetActive(true);
+            cube[row, column].transform.GetChild(2).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(3).gameObject.SetActive(false);
+            check[row * max + column] = 'y';
         }
         if (isgreen)
         {
-            cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(2).gameObject.SetActive(true);
-            cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
-            check[a * max + b] = 'g';
+            cube[row, column].transform.GetChild(0).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(1).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(2).gameObject.SetActive(true);
+            cube[row, column].transform.GetChild(3).gameObject.SetActive(false);
+            check[row * max + column] = 'g';
         }
         if (isblue)
         {
-            cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(2).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(3).gameObject.SetActive(true);
-            check[a * max + b] = 'b';
+            cube[row, column].transform.GetChild(0).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(1).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(2).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(3).gameObject.SetActive(true);
+            check[row * max + column] = 'b';
         }
         if (isclear)
         {
-            cube[a, b].transform.GetChild(0).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(1).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(2).gameObject.SetActive(false);
-            cube[a, b].transform.GetChild(3).gameObject.SetActive(false);
-            check[a * max + b] = 'n';
+            cube[row, column].transform.GetChild(0).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(1).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(2).gameObject.SetActive(false);
+            cube[row, column].transform.GetChild(3).gameObject.SetActive(false);
+            check[row * max + column] = 'n';
         }
     }
     /// <summary>
