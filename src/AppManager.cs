@@ -10,9 +10,9 @@ public class GameData
 {
     private int maxLevel;
 
-    public void SetMaxLevel(int a)
+    public void SetMaxLevel(int level)
     {
-        maxLevel = a;
+        maxLevel = level;
     }
 
     public int GetMaxLevel()
@@ -101,11 +101,11 @@ public class AppManager : MonoBehaviour
     /// <summary>
     /// Returns null when no entry has this level number; callers index the result directly.
     /// </summary>
-    public string GetLevelBegin(int a)
+    public string GetLevelBegin(int level)
     {
         foreach (var t in idel)
         {
-            if (t.level == a)
+            if (t.level == level)
             {
                 return t.start;
             }
