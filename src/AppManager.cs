@@ -71,9 +71,7 @@ public class AppManager : MonoBehaviour
         // The file is read twice: the call above discards its result. If the read fails the empty
         // string yields no object and data.data throws.
         InputData data = JsonUtility.FromJson<InputData>(getTextForStreamingAssets("inputdate.json"));
-        List<InputDataEntry> list = new List<InputDataEntry>();
-        list = data.data;
-        idel = list;
+        idel = data.data;
 
     }
 

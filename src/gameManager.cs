@@ -407,32 +407,18 @@ public class gameManager : MonoBehaviour
         }
     }
     /// <summary>
-    /// Appends the current board as a new level numbered count+1 and rewrites the bundled file; the
-    /// two preset entries are overwritten or unused.
+    /// Appends the current board as a new level numbered count+1 and rewrites the bundled file.
     /// </summary>
     public void InsertJson(string str)
     {
-        InputData iData = new InputData();
         InputDataEntry ide = new InputDataEntry();
-        InputDataEntry ide1 = new InputDataEntry();
-        InputDataEntry ide2 = new InputDataEntry();
-        ide.level = 1;
-        ide.start = "rrrrrrrrrrrrrrrrrrrrrrrrr";
-        ide1.level = 2;
-        ide1.start = "rrrrrrrrrrrrrrrrrrrrrrrrr";
-        iData.data = new List<InputDataEntry>();
-        iData = JsonUtility.FromJson<InputData>(AppManager.Instance.getTextForStreamingAssets("inputdate.json"));
-        List<InputDataEntry> list = new List<InputDataEntry>();
-        list = iData.data;
-        idel = list;
-        iData.data = idel;
+        InputData iData = JsonUtility.FromJson<InputData>(AppManager.Instance.getTextForStreamingAssets("inputdate.json"));
+        idel = iData.data;
         ide.level = iData.data.Count + 1;
-        string st = ArrToStr(check);
-        ide.start = st;
+        ide.start = ArrToStr(check);
         idel.Add(ide);
-        string s1 = JsonUtility.ToJson(iData);
         // Writes to the streaming assets folder, which on Android sits inside the package.
-        File.WriteAllText(Application.streamingAssetsPath + "/inputdate.json", s1);
+        File.WriteAllText(Application.streamingAssetsPath + "/inputdate.json", JsonUtility.ToJson(iData));
     }
     public void levelSelected(int level)
     {
